@@ -1,0 +1,9 @@
+namespace CalroVex.CommonComponents.InstrumentElectroForce
+{
+	/// <summary>
+	/// Has no members.
+	/// </summary>
+	public class ELFResultsSaver
+	{
+	}
+}
