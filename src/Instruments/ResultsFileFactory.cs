@@ -22,20 +22,20 @@ namespace CalroVex.Instruments
 			// id.
 			requiresInstrumentForResultsLoad = false;//does not need the instrument to load, therefore, can View results 
 														//with no instrument attached.
-			instrumentType = InstrumentType.ELECTRO_FORCE;
+			instrumentType = InstrumentType.ElectroForce;
 
 			switch(objectTypeId)
 			{
-				case (short)ORG_TYPE.ELECTRO_RESULTS:
+				case (short)ObjectTypeIds.ResultsFileELF:
 					resultsFile = new ResultsFileELF();
 					break;
 				// Data-import files get their instrument range, type and own type id passed in,
 				// since they do not load like normal results files.
-				case (short)ORG_TYPE.ELECTRO_DATA_IMPORT:
+				case (short)ObjectTypeIds.ResultsFileELFImport:
 					//this is an external results file that will not open like a normal
 					//results file.
 					resultsFile = new ResultsFileDataImport(
-						InstrumentRange.ELECTRO, InstrumentType.ELECTRO_FORCE, (short)ORG_TYPE.ELECTRO_DATA_IMPORT);
+						InstrumentRange.ElectroForce, InstrumentType.ElectroForce, (short)ObjectTypeIds.ResultsFileELFImport);
 					break;
 
 			}

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
-using CalroVex.CommonComponents.ExperimentData;
-using CalroVex.CommonComponents.PresenceBase;
-using CalroVex.CommonComponents.RheologyGeneral.Data;
 using CalroVex.CommonComponents.RheologyGeneral.Geometries;
 using CalroVex.CommonComponents.Variables;
 

@@ -27,7 +27,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
         private double stress;
         private double strain;
 
-        private bool IsLinear => geom.CalcType == ResultsHandler.InstrumentGeneral.GeometryCalcType.kLinear;
+        private bool IsLinear => geom.CalcType == ResultsHandler.InstrumentGeneral.GeometryCalcType.Linear;
 
         public ElectroForceVariableCalculator(ResultsMatrix rm, IElectroForceGeometry g)
         {

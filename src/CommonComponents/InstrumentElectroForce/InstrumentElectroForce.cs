@@ -59,7 +59,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
             return newExperiment;
         }
 
-        public InstrumentType InstrumentType => InstrumentType.ElectroForceDMA;
+        public InstrumentType InstrumentType => InstrumentType.ElectroForce;
 
         [Localizable(false)]
         public string InstrumentTypeName => "ElectroForce DMA";
@@ -210,7 +210,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
         /// </summary>
         public ResultsFile CreateResultsFileForImport() =>
             new ResultsFileDataImport(InstrumentRange.ElectroForce, InstrumentType,
-                (short)InstrumentId.ElectroForce);
+                (short)ObjectTypeIds.ResultsFileELFImport);
 
         /// <summary>
         /// Chooses the procedure and ramp type that an imported zone is tagged with, based only on

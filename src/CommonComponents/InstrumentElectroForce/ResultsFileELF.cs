@@ -347,7 +347,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
                         // factor before it is stored.
                         if (variableIndex != -1)
                         {
-                            resultsMatrix.SetValue(variableIndex, currentPointIndex, scaleList[colIndex] * dataBlock[colIndex], FromExperiment.Yes);
+                            resultsMatrix.SetValue(variableIndex, currentPointIndex, scaleList[colIndex] * dataBlock[colIndex], FromExperiment.True);
                         }
                     }
 
