@@ -113,7 +113,8 @@ namespace CalroVex.Example
 		}
 
 		/// <summary>
-		/// The zone's default spreadsheet columns that it holds, then its calculated columns.
+		/// The zone's default spreadsheet columns that it holds, then the calculated columns that
+		/// are not hidden from the user.
 		/// </summary>
 		private static List<Guid> Columns(ResultsMatrix matrix)
 		{
@@ -121,7 +122,7 @@ namespace CalroVex.Example
 			for (int i = 0; i < matrix.ColumnCount; i++)
 			{
 				Guid id = matrix.GetVariable(i);
-				if (matrix.IsCalculated(id) && !columns.Contains(id))
+				if (matrix.IsCalculated(id) && !matrix.IsColumnHiddenFromUser(id) && !columns.Contains(id))
 				{
 					columns.Add(id);
 				}

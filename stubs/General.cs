@@ -197,8 +197,8 @@ namespace CalroVex.CommonComponents.General
 		}
 
 		/// <summary>
-		/// Gives the id of the displayable scalar of this name, defining it under id (or a new
-		/// id) when there is none. Fails when the name is defined with another storage type.
+		/// Gives the id of the displayable scalar of this name and units, defining it under id
+		/// (or a new id) when there is none. Fails when it is defined with another storage type.
 		/// </summary>
 		public bool FindOrAppendDisplayable(string name, string units, ValueStorageType storageType, Guid id,
 			out Guid generatedId, out string error)
@@ -206,7 +206,7 @@ namespace CalroVex.CommonComponents.General
 			error = string.Empty;
 			foreach (ScalarDefinition definition in definitions.Values)
 			{
-				if (definition.Name == name)
+				if (definition.Name == name && definition.Units == units)
 				{
 					generatedId = definition.Id;
 					if (definition.StorageType != storageType)

@@ -223,11 +223,12 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 							{
 								if (vlIndices[iColPos] != -1)
 								{
-									matrix.SetValue(vlIndices[iColPos], point, scaleFactors[iColPos] * dTmp[iColPos], FromExperiment.True);
+									matrix.SetValue(vlIndices[iColPos], iRead, scaleFactors[iColPos] * dTmp[iColPos], FromExperiment.True);
 								}
 							}
 							iRead++;
 						}
+						onUpdateProgress(100 * (point + 1) / iPoints);
 					}
 
 					// The message prints the expected count before the word "expected" and the
@@ -293,6 +294,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 						rowThisZone++;
 					}
 				}
+				onUpdateProgress(100 * (i + 1) / iPoints);
 			}
 		}
 

@@ -89,6 +89,15 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 
         private void addAdditionalScalar(ElectroForceMetaHelper metaHelp)
         {
+            // Every metadata item the sample did not take becomes a user scalar. Names are
+            // compared without regard to case, as the helper finds them.
+            foreach (string metaName in metaHelp.GetMetaNames())
+            {
+                if (!foundList.Exists(found => string.Equals(found, metaName, StringComparison.OrdinalIgnoreCase)))
+                {
+                    AddSampleScalar(metaHelp, Guid.Empty, metaName);
+                }
+            }
         }
         
         /// <summary>
