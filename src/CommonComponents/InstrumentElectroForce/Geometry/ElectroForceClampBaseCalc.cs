@@ -29,9 +29,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce.Geometry
                     calcSingleMixed();
                     return;
                 case ShapeTypeEnum.DualMixed:
-                    // DualMixed goes through calcSingleMixed, so it always gets NaN factors.
-                    // calcDualMixed is not called.
-                    calcSingleMixed();
+                    calcDualMixed();
                     return;
                 case ShapeTypeEnum.SingleCant:
                     calcSingleCant();

@@ -5,15 +5,14 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce.Geometry
     /// </summary>
     public class RSAG2ClampCalculator : ClampCalcBase
     {
-        private readonly RSAClampHelpers rsaClampHelper;
-
         public RSAG2ClampCalculator(IElectroForceGeometry g) : base(g)
         {
-            rsaClampHelper = new RSAClampHelpers(g);
         }
 
         public override void UpdateFactors(double deltaLength)
         {
+            // The helper copies the dimensions, so a new one is made for each update.
+            RSAClampHelpers rsaClampHelper = new RSAClampHelpers(geom);
             // Invalid dimensions set both constants to NaN, so earlier values do not stay in
             // place.
             if (ValidLWT)
