@@ -50,7 +50,7 @@ namespace CalroVex.Example
 			};
 
 			var log = new FastSerializationLog();
-			ResultsFile results = loader.LoadResultsFile(args[0], log);
+			ResultsFile results = loader.LoadResultsFile(System.IO.Path.GetFullPath(args[0]), log);
 			if (results == null)
 			{
 				Console.WriteLine("The file could not be read:");

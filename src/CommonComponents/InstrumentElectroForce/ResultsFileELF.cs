@@ -122,7 +122,12 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
             //exception in the Windows Forms layer (LocalDataStoreSlot).
             System.Threading.Thread.Sleep(50);
 
-            TryToSyncFileChanges(filePath);
+            // One write can raise several change events at once; one sync at a time keeps a
+            // second one from adding the same points again.
+            lock (Key)
+            {
+                TryToSyncFileChanges(filePath);
+            }
         }
 
         private void TryToSyncFileChanges(string filePath)
@@ -505,10 +510,10 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 
             string currentPointLine = reader.ReadLine() ?? String.Empty;
 
-            // The point count is the text before the first tab on line 3; without a tab the
-            // substring is empty, the parse fails and null is returned.
+            // The point count is the text before the first tab on line 3, or the whole line when
+            // it has no tab.
             int splitIndex = currentPointLine.IndexOf('\t');
-            splitIndex = splitIndex < 0 ? 0 : splitIndex;
+            splitIndex = splitIndex < 0 ? currentPointLine.Length : splitIndex;
 
             int currentPointCount;
             if (int.TryParse(currentPointLine.Substring(0, splitIndex), out currentPointCount))
