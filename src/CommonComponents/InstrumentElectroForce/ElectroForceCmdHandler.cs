@@ -2,6 +2,7 @@ using System.Diagnostics;
 using CalroVex.Utils;
 using CalroVex.CommonComponents.General;
 using CalroVex.CommonComponents.ResultsHandler;
+using CalroVex.CommonComponents.InstrumentElectroForce.Geometry;
 
 namespace CalroVex.CommonComponents.InstrumentElectroForce
 {
@@ -41,6 +42,19 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 		{
 			string menuCmd = mi.MenuCmd;
 			bool handled = false;
+			switch(menuCmd)
+			{
+				case ElectroForceCmdMenu.GeomModeElectroForce:
+				case ElectroForceCmdMenu.GeomModeQ800:
+					if(IsElectroForceResults &&
+						((MainApp.App as IDocViewApp).ActiveDoc as IResultsDoc).Results.Geometry is ElectroForceClampGeometry geometry)
+					{
+						geometry.ClampEquationSet = menuCmd == ElectroForceCmdMenu.GeomModeQ800
+							? ClampEquationSetEnum.Q800 : ClampEquationSetEnum.ElectroForce;
+						handled = true;
+					}
+					break;
+			}
 #if (TRACE)
 			if (handled)
 				Trace.WriteLine("handled:" + mi.MenuCmd);
