@@ -72,13 +72,11 @@ namespace CalroVex.CommonComponents.ResultsHandler
 	}
 
 	/// <summary>
-	/// Notifications to the user. Each is kept in Notifications and raised through Notified.
+	/// Notifications to the user, kept in Notifications.
 	/// </summary>
 	public static class MainAppNotify
 	{
 		public static List<string> Notifications { get; } = new List<string>();
-
-		public static event EventHandler<string> Notified;
 
 		public static void NotifyDialog(NotificationLevel level, int code, string message)
 		{
@@ -97,7 +95,6 @@ namespace CalroVex.CommonComponents.ResultsHandler
 			{
 				Notifications.Add(text);
 			}
-			Notified?.Invoke(null, text);
 		}
 	}
 

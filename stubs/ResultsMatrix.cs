@@ -241,7 +241,6 @@ namespace CalroVex.CommonComponents.ResultsHandler
 		protected int RampType { get; set; }
 
 		public List<Guid> DefaultSpreadsheetVariables => GetDefaultSpreadsheetVariables();
-		public GraphAxisDefaultsCollection DefaultGraphVariables => GetDefaultGraphVariables();
 
 		public void InitializeCalculations()
 		{

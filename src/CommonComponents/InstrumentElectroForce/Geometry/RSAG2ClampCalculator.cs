@@ -13,6 +13,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce.Geometry
         {
             // The helper copies the dimensions, so a new one is made for each update.
             RSAClampHelpers rsaClampHelper = new RSAClampHelpers(geom);
+
             // Invalid dimensions set both constants to NaN, so earlier values do not stay in
             // place.
             if (ValidLWT)
