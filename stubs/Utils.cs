@@ -1,5 +1,5 @@
-// Stand-in for the host application's framework: CalroVex.Utils, with the members that the
-// plug-in and the example call.
+// Stand-in for the host application's framework: CalroVex.Utils and
+// CalroVex.PublicInterfaces.Utils.Enums, with the members that the plug-in and the example call.
 using System;
 
 namespace CalroVex.Utils
