@@ -128,12 +128,13 @@ namespace CalroVex.CommonComponents.ResultsHandler
 		}
 
 		/// <summary>
-		/// NaN where the matrix holds no such variable.
+		/// 0 where the matrix holds no such variable: a channel the export lacks, such as the
+		/// offset, reads as none.
 		/// </summary>
 		public double GetDouble(Guid variableId, int point)
 		{
 			int index = GetVariableIndex(variableId);
-			return index < 0 ? double.NaN : columns[index].Values[point];
+			return index < 0 ? 0 : columns[index].Values[point];
 		}
 
 		public double[] GetDoubles(Guid variableId, int start, int count, bool includeHidden)

@@ -36,6 +36,18 @@ namespace InstrumentElectroForce.Tests
 		}
 
 		[Fact]
+		public void ExportWithoutOffsetHasNoChangeOfLength()
+		{
+			string text = "1\n0200\n1\n5\ntime\nfrequency\nOscAxialDisp\nOscForce\nPhaseAngle\n3\nShape type enumeration\nTenCyl\n" +
+				"Length\n20\nDiameter\n2\n0.5 1 0.02 3 30\n";
+
+			ResultsMatrix m = ExportFiles.Load(text)[0].Matrix;
+
+			Assert.Equal(50, m.GetDouble(RheologyVariableConstants.LinearStrainConstant, 0), 6);
+			ExportFiles.AssertNear(8.270e8, m.GetDouble(VariableConstants.EPrime, 0));
+		}
+
+		[Fact]
 		public void ZoneColumnSplitsRunsIntoZonesNamedWithTheirAverage()
 		{
 			string text = "1\n0207\n5\n7\ntime\nfrequency\nOffset\nOscAxialDisp\nOscForce\nPhaseAngle\nSeries\n1\nShape type enumeration\nTenRect\n" +
