@@ -439,7 +439,10 @@ namespace CalroVex.CommonComponents.General
 			foreach (Guid id in bucket.Ids)
 			{
 				Scalar scalar = bucket[id];
+				ScalarManager2.ScalarDefinition definition = ScalarManager2.Instance.Find(id);
 				writer.Write(id.ToByteArray());
+				writer.Write(definition.Name);
+				writer.Write(definition.Units);
 				writer.Write((byte)scalar.StorageType);
 				switch (scalar.StorageType)
 				{
@@ -458,7 +461,7 @@ namespace CalroVex.CommonComponents.General
 
 		/// <summary>
 		/// Adds the stored buckets and scalars to this pool. A scalar whose id has no definition
-		/// is defined from the stored storage type.
+		/// is defined from the stored name, units and storage type.
 		/// </summary>
 		public bool FastRead(BinaryReader reader, IFastSerializationLog log, object o)
 		{
@@ -485,12 +488,14 @@ namespace CalroVex.CommonComponents.General
 			for (int i = 0; i < count; i++)
 			{
 				Guid id = new Guid(reader.ReadBytes(16));
+				string name = reader.ReadString();
+				string units = reader.ReadString();
 				var storageType = (ValueStorageType)reader.ReadByte();
 				object value = storageType == ValueStorageType.kString ? reader.ReadString()
 					: storageType == ValueStorageType.kBool ? (object)reader.ReadBoolean() : reader.ReadDouble();
 				if (ScalarManager2.Instance.Find(id) == null)
 				{
-					ScalarManager2.Instance.Register(id, id.ToString(), string.Empty, storageType);
+					ScalarManager2.Instance.Register(id, name, units, storageType);
 				}
 				bucket[id].RawValue = value;
 			}

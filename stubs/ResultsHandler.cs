@@ -394,13 +394,14 @@ namespace CalroVex.CommonComponents.ResultsHandler
 		#region FastSerialization
 
 		/// <summary>
-		/// Writes the zones (name, procedure and ramp type, columns and values), then the
-		/// geometry, the sample and the procedure, each behind a flag that says it is there.
+		/// Writes the run date, the zones (name, procedure and ramp type, columns and values),
+		/// then the geometry, the sample and the procedure, each behind a flag that says it is there.
 		/// </summary>
 		public virtual void FastWrite(BinaryWriter writer, object o)
 		{
 			var helper = new FastSerializationWriteHelper2(ObjectTypeId, 1, writer);
 			helper.PreWrite();
+			writer.Write(RunDateTime.ToBinary());
 			writer.Write(Count);
 			foreach (ResultsZone zone in zones)
 			{
@@ -425,6 +426,7 @@ namespace CalroVex.CommonComponents.ResultsHandler
 			{
 				return false;
 			}
+			RunDateTime = DateTime.FromBinary(reader.ReadInt64());
 			zones.Clear();
 			int zoneCount = reader.ReadInt32();
 			for (int i = 0; i < zoneCount; i++)
@@ -497,7 +499,6 @@ namespace CalroVex.CommonComponents.ResultsHandler
 				FastRead(new BinaryReader(stream), null, null);
 			}
 			InstrumentType = other.InstrumentType;
-			RunDateTime = other.RunDateTime;
 		}
 
 		public void Dispose()

@@ -178,9 +178,9 @@ namespace CalroVex.CommonComponents.ResultsHandler
 
 		internal void GeometryChanged(object sender, SingleEventArgs e)
 		{
-			if (calculator != null && columns.Exists(c => c.Calculated))
+			if (columns.Exists(c => c.Calculated))
 			{
-				calculator.GeometryChanged(sender, e);
+				Calculator.GeometryChanged(sender, e);
 			}
 		}
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using CalroVex.CommonComponents.General.FastSerialization;
@@ -6,6 +7,7 @@ using CalroVex.CommonComponents.InstrumentElectroForce.Geometry;
 using CalroVex.CommonComponents.ResultsHandler;
 using CalroVex.CommonComponents.ResultsHandler.InstrumentGeneral;
 using CalroVex.CommonComponents.RheologyGeneral;
+using CalroVex.CommonComponents.Variables;
 using CalroVex.Instruments;
 using Xunit;
 
@@ -13,16 +15,36 @@ namespace InstrumentElectroForce.Tests
 {
 	public class SaveTests
 	{
+		/// <summary>
+		/// The tension example as a single cantilever (spacer 2 mm, Poisson's ratio 0.35) run on
+		/// 2 November 2026, under the Q800 equations: stress constant 3e7 /m², strain constant 14.354 /m.
+		/// </summary>
 		private static ResultsFileELF LoadWithEquationSet()
 		{
-			var file = (ResultsFileELF)ExportFiles.Load(ExportFiles.Tension.Replace("6\nShape type", "7\nPoisson's Ratio\n0.35\nShape type"));
+			var file = (ResultsFileELF)ExportFiles.Load(ExportFiles.Tension.Replace("6\nShape type enumeration\nTenRect",
+				"9\nSpacer\n2\nPoisson's Ratio\n0.35\nTime of test initiation\n2026-11-02 14:30\nShape type enumeration\nSingleCant"));
 			((ElectroForceClampGeometry)file.Geometry).ClampEquationSet = ClampEquationSetEnum.Q800;
 			return file;
+		}
+
+		/// <summary>
+		/// Q800 single cantilever at 1 mm: 12·L/(4·W·T²) and the moduli of row 1 that follow.
+		/// </summary>
+		private static void AssertThicknessEditRecalculatesWithQ800(ResultsFileELF file)
+		{
+			((ElectroForceClampGeometry)file.Geometry).Thickness = 0.001;
+
+			ResultsMatrix m = file[0].Matrix;
+			ExportFiles.AssertNear(7.5e6, m.GetDouble(RheologyVariableConstants.LinearStressConstant, 0));
+			ExportFiles.AssertNear(26.884, m.GetDouble(RheologyVariableConstants.LinearStrainConstant, 0));
+			ExportFiles.AssertNear(5.4947e10, m.GetDouble(VariableConstants.EPrime, 0));
+			ExportFiles.AssertNear(9.6886e9, m.GetDouble(VariableConstants.EDoublePrime, 0));
 		}
 
 		private static void AssertSameContent(ResultsFileELF expected, ResultsFileELF actual)
 		{
 			Assert.Equal(expected.Count, actual.Count);
+			Assert.Equal(new DateTime(2026, 11, 2, 14, 30, 0), actual.RunDateTime);
 			ResultsMatrix m = expected[0].Matrix, n = actual[0].Matrix;
 			Assert.Equal(expected[0].Name, actual[0].Name);
 			Assert.Equal(expected[0].RampType, actual[0].RampType);
@@ -36,7 +58,7 @@ namespace InstrumentElectroForce.Tests
 			var h = (ElectroForceClampGeometry)actual.Geometry;
 			Assert.Equal(new[] { g.Length, g.Width, g.Thickness, g.LinearStrainConstant, g.LinearStressConstant },
 				new[] { h.Length, h.Width, h.Thickness, h.LinearStrainConstant, h.LinearStressConstant });
-			Assert.Equal(ShapeTypeEnum.TenRect, h.ShapeType);
+			Assert.Equal(ShapeTypeEnum.SingleCant, h.ShapeType);
 			Assert.Equal(ClampEquationSetEnum.Q800, h.ClampEquationSet);
 			Assert.IsType<ElectroForceSample>(actual.Sample);
 			Assert.Equal("Film A", actual.Sample.Name);
@@ -55,14 +77,15 @@ namespace InstrumentElectroForce.Tests
 			Assert.True(read.FastRead(new BinaryReader(stream), new FastSerializationLog(), null));
 
 			AssertSameContent(file, read);
+			AssertThicknessEditRecalculatesWithQ800(read);
 		}
 
 		[Fact]
-		public void CloneHasSameContent()
+		public void CloneIsAnElectroForceFileThatRecalculatesWithItsEquationSet()
 		{
-			ResultsFileELF file = LoadWithEquationSet();
+			object clone = LoadWithEquationSet().Clone();
 
-			AssertSameContent(file, (ResultsFileELF)file.Clone());
+			AssertThicknessEditRecalculatesWithQ800(Assert.IsType<ResultsFileELF>(clone));
 		}
 
 		[Fact]

@@ -259,12 +259,14 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce.Geometry
         {
             // Bucket events are detached before the old buckets are released and the new ones are
             // read. They are reattached only afterwards, so the hooks see the buckets just read
-            // rather than the released ones.
+            // rather than the released ones; the miscellaneous hook then runs once for the values
+            // read, which no event reported.
             disconnectBucketEvents();
             disposeScalarPool();
             _scalars.Clear(); // clear all scalar buckets before reading in the scalars
             _scalars.FastRead(reader, log, o);
             connectBucketEvents();
+            OnMiscellaneousChanged(new MultipleEventArgs());
             DumpScalars();
             _scalars.GetLocation(_factorsBucket);
             return true;
