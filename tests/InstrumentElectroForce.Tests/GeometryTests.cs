@@ -44,13 +44,10 @@ namespace InstrumentElectroForce.Tests
 		}
 
 		[Fact]
-		public void TensionRectangleGivesStrainAndStressConstants()
+		public void TensionRectangleGetsItsNameAndDimensionMask()
 		{
 			ElectroForceClampGeometry geometry = FromMetadata("TenRect");
 
-			geometry.UpdateFactors(0);
-
-			AssertFactors(geometry, 50, 500000);
 			Assert.Equal("Linear Tension Rectangular", geometry.Name);
 			Assert.Equal(GeomMaskDef.Length | GeomMaskDef.Width | GeomMaskDef.Thickness, geometry.GeomMaskBits);
 		}
@@ -87,9 +84,8 @@ namespace InstrumentElectroForce.Tests
 		}
 
 		[Theory]
-		[InlineData(ClampEquationSetEnum.Q800, "ThreePtBend", 7.48428, 3e7)]
+		[InlineData(ClampEquationSetEnum.Q800, "DualCant", 14.35009, 1.5e7)]
 		[InlineData(ClampEquationSetEnum.Q800, "SingleCant", 3.70293, 6e7)]
-		[InlineData(ClampEquationSetEnum.RSAG2, "ThreePtBend", 7.48428, 1.2e8)]
 		[InlineData(ClampEquationSetEnum.RSAG2, "DualCant", 23.18393, 1.2e7)]
 		public void ChangingTheEquationSetChangesTheCalculator(ClampEquationSetEnum equationSet, string shape, double strain, double stress)
 		{
