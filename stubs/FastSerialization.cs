@@ -9,8 +9,6 @@ namespace CalroVex.CommonComponents.General.FastSerialization
 {
 	public enum FastSerializationLogEventType
 	{
-		Info,
-		Warning,
 		Error
 	}
 

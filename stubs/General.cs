@@ -51,22 +51,10 @@ namespace CalroVex.CommonComponents.General
 
 	public class MultipleEventArgs : EventArgs
 	{
-		public MultipleEventArgs(params Guid[] ids)
-		{
-			Ids = ids;
-		}
-
-		public IList<Guid> Ids { get; }
 	}
 
 	public class SingleEventArgs : EventArgs
 	{
-		public SingleEventArgs(Guid id)
-		{
-			Id = id;
-		}
-
-		public Guid Id { get; }
 	}
 
 	/// <summary>
@@ -283,7 +271,7 @@ namespace CalroVex.CommonComponents.General
 			Ids.Add(scalar.Id);
 			scalar.Changed += (s, e) =>
 			{
-				var args = new MultipleEventArgs(scalar.Id);
+				var args = new MultipleEventArgs();
 				Events.OnChanged?.Invoke(this, args);
 				pool.RaiseChanged(this, args);
 			};
@@ -622,7 +610,6 @@ namespace CalroVex.CommonComponents.General.FileExport
 	public enum FileExportDetails
 	{
 		Minimal,
-		Full,
 		Excluded
 	}
 

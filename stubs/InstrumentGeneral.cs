@@ -55,8 +55,7 @@ namespace CalroVex.CommonComponents.ResultsHandler.InstrumentGeneral
 
 	public enum RunState
 	{
-		LoadingSample,
-		Running
+		LoadingSample
 	}
 
 	public enum RunningState

@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using CalroVex.CommonComponents.General;
 using CalroVex.CommonComponents.General.FastSerialization;
 using CalroVex.CommonComponents.ResultsHandler.InstrumentGeneral;
@@ -343,7 +342,7 @@ namespace CalroVex.CommonComponents.ResultsHandler
 		{
 			foreach (ResultsZone zone in zones)
 			{
-				zone.Matrix.GeometryChanged(sender, new SingleEventArgs(e.Ids.FirstOrDefault()));
+				zone.Matrix.GeometryChanged(sender, new SingleEventArgs());
 			}
 		}
 

@@ -69,41 +69,20 @@ namespace CalroVex.CommonComponents.RheologyGeneral
 		private RheologyDefinitions()
 		{
 			ScalarManager2.Instance.Register(RheologyScalarIds.ClampSpacerThickness, "Spacer", "m", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.Compliance, "Compliance", "rad/N.m", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.Diameter, "Diameter", "m", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.Disposable, "Disposable", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.DrumDiameter, "Drum diameter", "m", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.FluidDensityFactor, "Fluid density factor", "", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.Gap, "Gap", "m", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.GapTemperatureCompensation, "Gap temperature compensation", "m/°C", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.GeometryCupOutsideDiameter, "Cup outside diameter", "m", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.GeometryMass, "Geometry mass", "kg", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.Inertia, "Inertia", "kg.m²", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.Length, "Length", "m", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.LinearStrainConstant, "Linear strain constant", "1/m", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.LinearStrainConstantDim, "Linear strain constant (dimensionless)", "", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.LinearStressConstant, "Linear stress constant", "1/m²", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.LinearStressConstantDim, "Linear stress constant (dimensionless)", "", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.NormalForceFactor, "Normal force factor", "", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.PoissonsRatio, "Poisson's ratio", "", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(RheologyScalarIds.SerialNumber, "Serial number", "", ValueStorageType.kString);
 			ScalarManager2.Instance.Register(RheologyScalarIds.ShowCompliance, "Show compliance", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.ShowDisposable, "Show disposable", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.ShowDrumDiameter, "Show drum diameter", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.ShowFluidDensityConstant, "Show fluid density constant", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.ShowGap, "Show gap", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.ShowGapTemperatureCompensation, "Show gap temperature compensation", "", ValueStorageType.kBool);
 			ScalarManager2.Instance.Register(RheologyScalarIds.ShowInertia, "Show inertia", "", ValueStorageType.kBool);
 			ScalarManager2.Instance.Register(RheologyScalarIds.ShowLinearConstants, "Show linear constants", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.ShowNormalForceFactor, "Show normal force factor", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.ShowOutsideCupDiameter, "Show outside cup diameter", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.ShowRotationalConstants, "Show rotational constants", "", ValueStorageType.kBool);
-			ScalarManager2.Instance.Register(RheologyScalarIds.ShowSerialNumber, "Show serial number", "", ValueStorageType.kBool);
 			ScalarManager2.Instance.Register(RheologyScalarIds.StrainConstant, "Strain constant", "1/m", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.StressConstant, "Stress constant", "1/m²", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.Thickness, "Thickness", "m", ValueStorageType.kDouble);
 			ScalarManager2.Instance.Register(RheologyScalarIds.Width, "Width", "m", ValueStorageType.kDouble);
-			ScalarManager2.Instance.Register(ScalarIds.GraphLegendFileName, "File name", "", ValueStorageType.kString);
 			ScalarManager2.Instance.Register(ScalarIds.HideSampleMergeZones, "Hide sample merge zones", "", ValueStorageType.kBool);
 			ScalarManager2.Instance.Register(ScalarIds.Name, "Name", "", ValueStorageType.kString);
 			ScalarManager2.Instance.Register(ScalarIds.Notes, "Notes", "", ValueStorageType.kString);
@@ -113,7 +92,6 @@ namespace CalroVex.CommonComponents.RheologyGeneral
 			ScalarManager2.Instance.Register(SampleScalarIds.SampleProject, "Project", "", ValueStorageType.kString);
 			ScalarManager2.Instance.Register(SampleScalarIds.SampleFileName, "File name", "", ValueStorageType.kString);
 			VariablesManager.Instance.Register(VariableConstants.AngularFrequency, "Angular frequency", "rad/s");
-			VariablesManager.Instance.Register(VariableConstants.Compliance, "Compliance", "1/Pa");
 			VariablesManager.Instance.Register(VariableConstants.DDoublePrime, "D''", "1/Pa");
 			VariablesManager.Instance.Register(VariableConstants.DPrime, "D'", "1/Pa");
 			VariablesManager.Instance.Register(VariableConstants.DStar, "D*", "1/Pa");
@@ -121,30 +99,18 @@ namespace CalroVex.CommonComponents.RheologyGeneral
 			VariablesManager.Instance.Register(VariableConstants.EDoublePrime, "E''", "Pa");
 			VariablesManager.Instance.Register(VariableConstants.EPrime, "E'", "Pa");
 			VariablesManager.Instance.Register(VariableConstants.EStar, "E*", "Pa");
-			VariablesManager.Instance.Register(VariableConstants.EtaDoublePrime, "Eta''", "Pa.s");
-			VariablesManager.Instance.Register(VariableConstants.EtaPrime, "Eta'", "Pa.s");
-			VariablesManager.Instance.Register(VariableConstants.EtaStar, "Eta*", "Pa.s");
 			VariablesManager.Instance.Register(VariableConstants.ExperimentTimeSeconds, "Time", "s");
-			VariablesManager.Instance.Register(VariableConstants.ExtensionalCompliance, "Extensional compliance", "1/Pa");
-			VariablesManager.Instance.Register(VariableConstants.ExtensionalModulus, "Extensional modulus", "Pa");
 			VariablesManager.Instance.Register(VariableConstants.ExtensionalOscillatoryStrain, "Extensional oscillation strain", "");
 			VariablesManager.Instance.Register(VariableConstants.ExtensionalOscillatoryStress, "Extensional oscillation stress", "Pa");
 			VariablesManager.Instance.Register(VariableConstants.Frequency, "Frequency", "Hz");
 			VariablesManager.Instance.Register(VariableConstants.GDoublePrime, "G''", "Pa");
 			VariablesManager.Instance.Register(VariableConstants.GPrime, "G'", "Pa");
 			VariablesManager.Instance.Register(VariableConstants.GStar, "G*", "Pa");
-			VariablesManager.Instance.Register(VariableConstants.GStarOverSinDelta, "G*/sin(delta)", "Pa");
-			VariablesManager.Instance.Register(VariableConstants.GStarSinDelta, "G*.sin(delta)", "Pa");
 			VariablesManager.Instance.Register(VariableConstants.JDoublePrime, "J''", "1/Pa");
 			VariablesManager.Instance.Register(VariableConstants.JPrime, "J'", "1/Pa");
 			VariablesManager.Instance.Register(VariableConstants.JStar, "J*", "1/Pa");
-			VariablesManager.Instance.Register(VariableConstants.Modulus, "Modulus", "Pa");
-			VariablesManager.Instance.Register(VariableConstants.OneOverK, "1/K", "");
 			VariablesManager.Instance.Register(VariableConstants.OscillatoryStrain, "Oscillation strain", "");
-			VariablesManager.Instance.Register(VariableConstants.OscillatoryStrainRate, "Oscillation strain rate", "1/s");
 			VariablesManager.Instance.Register(VariableConstants.OscillatoryStress, "Oscillation stress", "Pa");
-			VariablesManager.Instance.Register(VariableConstants.RecoverableCompliance, "Recoverable compliance", "1/Pa");
-			VariablesManager.Instance.Register(VariableConstants.RecoverableExtensionalCompliance, "Recoverable extensional compliance", "1/Pa");
 			VariablesManager.Instance.Register(VariableConstants.TanDelta, "Tan(delta)", "");
 			VariablesManager.Instance.Register(VariableConstants.Temperature, "Temperature", "°C");
 			VariablesManager.Instance.Register(RheologyVariableConstants.LinearStrainConstant, "Linear strain constant", "1/m");
@@ -173,15 +139,13 @@ namespace CalroVex.CommonComponents.RheologyGeneral
 
 	public class ParameterInformation : IParameterInformation
 	{
-		public ParameterInformation(Guid id, string name, string value, string units)
+		public ParameterInformation(string name, string value, string units)
 		{
-			Id = id;
 			Name = name;
 			Value = value;
 			Units = units;
 		}
 
-		public Guid Id { get; }
 		public string Name { get; }
 		public string Value { get; }
 		public string Units { get; }
@@ -189,7 +153,7 @@ namespace CalroVex.CommonComponents.RheologyGeneral
 		internal static ParameterInformation FromScalar(Guid id, Scalar scalar, string overriddenName)
 		{
 			ScalarManager2.ScalarDefinition definition = ScalarManager2.Instance.Find(id);
-			return new ParameterInformation(id, overriddenName ?? definition?.Name ?? id.ToString(), scalar.ToString(),
+			return new ParameterInformation(overriddenName ?? definition?.Name ?? id.ToString(), scalar.ToString(),
 				definition?.Units ?? string.Empty);
 		}
 	}
@@ -216,13 +180,6 @@ namespace CalroVex.CommonComponents.RheologyGeneral
 			get { return ScalarPool[RheologyScalarIds.PoissonsRatio].GetDouble(); }
 			set { ScalarPool[RheologyScalarIds.PoissonsRatio].SetValue(value); }
 		}
-
-		public override object Clone()
-		{
-			var clone = new RheologySample();
-			clone.CopyFrom(this);
-			return clone;
-		}
 	}
 
 	/// <summary>
@@ -237,10 +194,10 @@ namespace CalroVex.CommonComponents.RheologyGeneral
 			{
 				return list;
 			}
-			list.Add(new ParameterInformation(ScalarIds.Name, "Name", sample.Name, string.Empty));
-			list.Add(new ParameterInformation(SampleScalarIds.SampleOperator, "Operator", sample.Operator, string.Empty));
-			list.Add(new ParameterInformation(SampleScalarIds.SampleProject, "Project", sample.Project, string.Empty));
-			list.Add(new ParameterInformation(ScalarIds.Notes, "Notes", sample.Notes, string.Empty));
+			list.Add(new ParameterInformation("Name", sample.Name, string.Empty));
+			list.Add(new ParameterInformation("Operator", sample.Operator, string.Empty));
+			list.Add(new ParameterInformation("Project", sample.Project, string.Empty));
+			list.Add(new ParameterInformation("Notes", sample.Notes, string.Empty));
 			if (sample.ShowPoissonsRatio)
 			{
 				list.Add(ParameterInformation.FromScalar(RheologyScalarIds.PoissonsRatio, sample.ScalarPool[RheologyScalarIds.PoissonsRatio], null));

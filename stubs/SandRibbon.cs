@@ -9,12 +9,7 @@ namespace Divelements.SandRibbon
 	{
 		public SuperToolTip(string title, string text, Image image, bool showHelp)
 		{
-			Title = title;
-			Text = text;
 		}
-
-		public string Title { get; }
-		public string Text { get; }
 	}
 
 	/// <summary>

@@ -66,27 +66,21 @@ namespace CalroVex.Utils
 
 	public enum INST_ACCESS
 	{
-		Offline,
-		Online
+		Offline
 	}
 
 	public enum UserLevels
 	{
-		Operator,
-		Administrator
+		Operator
 	}
 
 	public class ProgressChangeEventArgs : EventArgs
 	{
 		public ProgressChangeEventArgs(int minimum, int maximum, int value)
 		{
-			Minimum = minimum;
-			Maximum = maximum;
 			Value = value;
 		}
 
-		public int Minimum { get; }
-		public int Maximum { get; }
 		public int Value { get; }
 	}
 }
