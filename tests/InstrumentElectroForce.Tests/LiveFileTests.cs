@@ -47,6 +47,15 @@ namespace InstrumentElectroForce.Tests
 			}
 		}
 
+		/// <summary>
+		/// Raises the watcher's change event for the file, as a late or a locked change does.
+		/// </summary>
+		private static void Changed(ResultsFileELF file, string path)
+		{
+			typeof(ResultsFileELF).GetMethod("ResultsFileChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(file,
+				new object[] { null, new FileSystemEventArgs(WatcherChangeTypes.Changed, Path.GetDirectoryName(path), Path.GetFileName(path)) });
+		}
+
 		private static void WaitFor(Func<bool> condition)
 		{
 			var watch = Stopwatch.StartNew();
@@ -75,7 +84,28 @@ namespace InstrumentElectroForce.Tests
 			Patch(path, "File Live Flag\n1", "File Live Flag\n0");
 			Assert.True(doc.Ended.WaitOne(20000));
 			Assert.False(file.IsLive);
+
+			// A second event of the same write, after the run ended, neither throws nor ends it again.
+			doc.Ended.Reset();
+			Changed(file, path);
+			Assert.False(doc.Ended.WaitOne(0));
 			file.Dispose();
+		}
+
+		[Fact]
+		public void AChangeThatFindsTheFileLockedLeavesTheTimeoutToEndTheRun()
+		{
+			ResultsFileELF file = LoadLive(ExportFiles.Tension, out string path, out RunDoc doc);
+			var timeout = (System.Timers.Timer)typeof(ResultsFileELF).GetField("_timeOutMonitor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(file);
+			timeout.Interval = 2000;
+
+			using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+			{
+				Changed(file, path);
+			}
+
+			Assert.True(doc.Ended.WaitOne(20000));
+			Assert.False(file.IsLive);
 		}
 
 		[Fact]

@@ -107,8 +107,9 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
         private void ResultsFileChanged(object sender, FileSystemEventArgs e)
         {
             // The timeout is stopped while a change is handled and started again only when the
-            // file is still live, so ten minutes count from the last change processed.
-            _timeOutMonitor.Stop();
+            // file is still live, so ten minutes count from the last change processed. A change
+            // that arrives after the run ended finds no timer and is not synced.
+            _timeOutMonitor?.Stop();
 
             string filePath = e.FullPath;
 
@@ -126,7 +127,10 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
             // second one from adding the same points again.
             lock (Key)
             {
-                TryToSyncFileChanges(filePath);
+                if (IsLive)
+                {
+                    TryToSyncFileChanges(filePath);
+                }
             }
         }
 
@@ -150,10 +154,11 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
         {
             Stream efdStream = OpenEfdFileStream(filePath);
 
-            // If the file is locked the sync is dropped and the timer is not restarted, so the run
-            // then ends only when another change event comes in.
+            // If the file is locked the sync is dropped and the timer is started again, so the run
+            // ends with the next change event or the timeout.
             if (efdStream == Stream.Null)
             {
+                _timeOutMonitor.Start();
                 return;
             }
 
@@ -474,15 +479,21 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
                     efdData.Add(dataPointLine);
                     dataPointLine = sr.ReadLine();
                 }
+
+                // Header lines are joined with Environment.NewLine and data lines with "\n", and each
+                // part ends with its own terminator, so the file ends with a newline as
+                // SeekToNextPoint expects.
+                string fileContent = String.Join(Environment.NewLine, efdHeader) + Environment.NewLine;
+                fileContent += String.Join("\n", efdData) + "\n";
+
+                // The file is rewritten through the stream that holds it, so it stays locked until
+                // the write ends.
+                fileStream.SetLength(0);
+                using (var sw = new StreamWriter(fileStream))
+                {
+                    sw.Write(fileContent);
+                }
             }
-
-            // Header lines are joined with Environment.NewLine and data lines with "\n", and each
-            // part ends with its own terminator, so the file ends with a newline as
-            // SeekToNextPoint expects.
-            string fileContent = String.Join(Environment.NewLine, efdHeader) + Environment.NewLine;
-            fileContent += String.Join("\n", efdData) + "\n";
-
-            File.WriteAllText(_efdFilePath, fileContent);
         }
 
         private IList<double> ParseRawPoint(string rawPoint, int columnCount)
