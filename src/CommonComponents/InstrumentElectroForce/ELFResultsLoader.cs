@@ -400,7 +400,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 						strLine = strLine.Substring(0, iCommentStart);
 					strLine = strLine.Trim();
 				}
-			} while (strLine != null && commentLine);
+			} while (strLine != null && (commentLine || strLine.Length == 0));
 			return strLine;
 		}
 
