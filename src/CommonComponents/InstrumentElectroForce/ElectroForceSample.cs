@@ -146,8 +146,8 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
         #region Fast Serialization
 
         /// <summary>
-        /// The content is read only when PreRead succeeds. The method returns the PreRead result,
-        /// not the content result.
+        /// The content is read only when PreRead succeeds. The method returns false when either
+        /// PreRead or the content read fails.
         /// </summary>
         public override bool FastRead(BinaryReader reader, IFastSerializationLog log, Object o)
         {
@@ -157,7 +157,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
                 var ret = rh.PreRead(out var objVersion, out var objByteLen);
                 if (ret)
                 {
-                    var success = FastReadContent(reader, log, objVersion, objByteLen, o);
+                    ret = FastReadContent(reader, log, objVersion, objByteLen, o);
                     rh.PostRead();
                 }
                 return ret;

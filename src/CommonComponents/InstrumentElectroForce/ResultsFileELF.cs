@@ -808,9 +808,9 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
                 int bytesLeft;
                 if (helper.PreRead(out subVer, out bytesLeft))
                 {
-                    this.FastReadContent(reader, log, subVer, bytesLeft, o);
+                    bool read = this.FastReadContent(reader, log, subVer, bytesLeft, o);
                     helper.PostRead();
-                    return true;
+                    return read;
                 }
                 return false;
             }

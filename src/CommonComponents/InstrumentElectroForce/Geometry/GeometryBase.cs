@@ -173,7 +173,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce.Geometry
             set
             {
                 // unregister event handlers of old manager first
-                if ((null != _transactionManager) && (_transactionManager != value))
+                if (null != _transactionManager)
                 {
                     _transactionManager.OnStartTransaction -= onStartTransaction;
                     _transactionManager.OnEndTransaction -= onEndTransaction;
