@@ -198,7 +198,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
         /// The read and write helpers are given the same type id and version, which go into the
         /// stored header.
         /// </summary>
-        private Int16 ObjectTypeId => 11395;
+        private Int16 ObjectTypeId => (short)ObjectTypeIds.Sample;
         private byte Version => 1;
 
         #endregion

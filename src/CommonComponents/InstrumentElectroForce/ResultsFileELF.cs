@@ -841,10 +841,10 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 
         private short ObjectTypeId
         {
-            get { return 11393; }
+            get { return (short)ObjectTypeIds.ResultsFileELF; }
         }
 
-        private byte Version { get { return (byte)1; } }
+        private byte Version { get { return 1; } }
 
         #endregion
 
@@ -879,8 +879,8 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 
         protected override Sample LoadSample(short objectTypeId, BinaryReader reader, IFastSerializationLog log, object o)
         {
-            // Only the sample type id 11395 is accepted.
-            CheckParameter.ForEquality((int)objectTypeId, 11395, null);
+            // Only the sample type id is accepted.
+            CheckParameter.ForEquality((int)objectTypeId, (int)ObjectTypeIds.Sample, null);
             Sample s = new ElectroForceSample();
             s.FastRead(reader, log, o);
             return s;

@@ -940,7 +940,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce.Geometry
         {
             get
             {
-                return 11394;
+                return (short)ObjectTypeIds.Geometry;
             }
         }
         #endregion
