@@ -169,12 +169,12 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 						}
 
 
-						string strLiveFilter;
-						metaHelp.TryGetMetaValue("File Live Flag", out strLiveFilter);
+						string strLiveFlag;
+						metaHelp.TryGetMetaValue("File Live Flag", out strLiveFlag);
 						int iTmp;
 						// A missing or non-numeric flag parses as 0, so the file is not treated as
 						// live.
-						int.TryParse(strLiveFilter, out iTmp);
+						int.TryParse(strLiveFlag, out iTmp);
 						rf.IsLive = iTmp == 1;
 						if (rf.IsLive)
 						{
@@ -363,13 +363,13 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 
 			if (strLine != null)
 			{
-				string[] strNubmer = strLine.Split(this.splitChars, StringSplitOptions.RemoveEmptyEntries);
-				if (strNubmer.Length == iCnt)
+				string[] strNumber = strLine.Split(this.splitChars, StringSplitOptions.RemoveEmptyEntries);
+				if (strNumber.Length == iCnt)
 				{
 					for (int i = 0; i < iCnt; i++)
 					{
-						double some;
-						rv[i] = double.TryParse(strNubmer[i], out some) ? some : double.NaN;
+						double parsed;
+						rv[i] = double.TryParse(strNumber[i], out parsed) ? parsed : double.NaN;
 					}
 					rbNext = true;
 				}
@@ -454,7 +454,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 		}
 
 		/// <summary>
-		/// collects the scale factors from avariable parser list, given in order
+		/// collects the scale factors from a variable parser list, given in order
 		/// </summary>
 		/// <param name="vp">The list of variables to extract the scale factors from</param>
 		/// <returns></returns>

@@ -115,13 +115,13 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 
         /// <summary>
         /// The order of these steps matters. calculateGeometry sets kstrain and kstress, which
-        /// every later step uses. calculateStresStrain sets strain and stress, which the modulus
+        /// every later step uses. calculateStressStrain sets strain and stress, which the modulus
         /// step uses.
         /// </summary>
         public void CalculateRow(int irow)
         {
             calculateGeometry(irow);
-            calculateStresStrain(irow);
+            calculateStressStrain(irow);
             CalculateCommonVariables(irow);
 
             if (IsLinear)
@@ -208,7 +208,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
                 : ElectroForceVariableConstants.DesiredOscillationStress, irow, desiredOscForce * kstress);
         }
 
-        private void calculateStresStrain(int irow)
+        private void calculateStressStrain(int irow)
         {
             var lvdtOscDisp = matrix.GetDouble(RheologyVariableConstants.OscAxialDisp, irow);
             var lvdtOscForce = matrix.GetDouble(RheologyVariableConstants.OscForce, irow);

@@ -869,12 +869,12 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
         protected override IGeometry LoadGeometry(short objectTypeId, BinaryReader reader, IFastSerializationLog log, object o)
         {
             //Create it empty, no fancy factory. We don't need to detect the type, it is already of the only type.
-            ElectroForceClampGeometry tbg = new ElectroForceClampGeometry();
-            IVeryFastSerializable ifs = tbg as IVeryFastSerializable;
+            ElectroForceClampGeometry geometry = new ElectroForceClampGeometry();
+            IVeryFastSerializable ifs = geometry as IVeryFastSerializable;
             CheckParameter.ForNull(ifs, null);
             //Read it in.
             ifs.FastRead(reader, log, o);
-            return tbg;
+            return geometry;
         }
 
         protected override Sample LoadSample(short objectTypeId, BinaryReader reader, IFastSerializationLog log, object o)

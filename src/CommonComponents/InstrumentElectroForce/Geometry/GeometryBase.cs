@@ -369,11 +369,11 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce.Geometry
                     Trace.WriteLine("     Scalar: " + bucket.Ids[i].ToString() + " = " + bucket[bucket.Ids[i]]);
                 }
 
-                ScalarBucketLocation loca = _scalars.GetLocation(bucket);
-                Trace.WriteLine("  Location count: " + loca.Count.ToString());
-                for (int j = 0; j < loca.Count; j++)
+                ScalarBucketLocation location = _scalars.GetLocation(bucket);
+                Trace.WriteLine("  Location count: " + location.Count.ToString());
+                for (int j = 0; j < location.Count; j++)
                 {
-                    Trace.WriteLine("    Location id:" + loca.GetId(j));
+                    Trace.WriteLine("    Location id:" + location.GetId(j));
                 }
             }
         }

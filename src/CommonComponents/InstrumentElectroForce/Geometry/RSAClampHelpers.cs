@@ -1,7 +1,7 @@
 namespace CalroVex.CommonComponents.InstrumentElectroForce.Geometry
 {
     /// <summary>
-    /// This is helper class for RSAG2 clamp callculations.
+    /// This is helper class for RSAG2 clamp calculations.
     /// </summary>
     public class RSAClampHelpers
     {
