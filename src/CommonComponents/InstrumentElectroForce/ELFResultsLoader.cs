@@ -52,7 +52,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 				}
 			}
 
-			System.Diagnostics.Trace.WriteLine("LoadFile() return ReadZones: " + returnObj.Count.ToString());
+			Trace.WriteLine("LoadFile() return ReadZones: " + returnObj.Count.ToString());
 
 			// The object is created and filled even on failure, but callers only receive it when
 			// the read succeeded.
@@ -81,7 +81,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 
 			// Code page 1252 is used to read the file, so characters outside that code page are
 			// not read as UTF-8.
-			using (System.IO.StreamReader sr = new System.IO.StreamReader(fileName, Encoding.GetEncoding(1252)))
+			using (StreamReader sr = new StreamReader(fileName, Encoding.GetEncoding(1252)))
 			{
 				try
 				{

@@ -674,7 +674,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
             }
         }
 
-        protected override void OnGeometryChanged(object sender, CalroVex.CommonComponents.General.SingleEventArgs e)
+        protected override void OnGeometryChanged(object sender, SingleEventArgs e)
         {
             // Base geometry-changed handling is skipped while geom is recalculating its own
             // factors. Otherwise each per-point UpdateFactors call would re-enter it.

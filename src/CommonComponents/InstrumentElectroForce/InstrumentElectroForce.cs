@@ -96,7 +96,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
         /// The run state is fixed at LoadingSample because no test can run. CanRun, RunTest and
         /// StopTest all report false.
         /// </summary>
-        public RunState RunState => CalroVex.CommonComponents.ResultsHandler.InstrumentGeneral.RunState.LoadingSample;
+        public RunState RunState => RunState.LoadingSample;
 
         /// <summary>
         /// Writes to IsBusy are ignored, so it always reads false.

@@ -470,7 +470,6 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
                     return;
                 }
 
-                efdData = null;
                 efdData = new List<string>();
 
                 string dataPointLine = sr.ReadLine();
@@ -743,7 +742,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
                 return;
             }
 
-            if (XVariable == System.Guid.Empty)
+            if (XVariable == Guid.Empty)
             {
                 rz.RampType = (int)AdvancedRampType.Time;
                 return;
@@ -939,7 +938,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
 
         public virtual string GeometryTitle
         {
-            get { return CalroVex.CommonComponents.InstrumentElectroForce.Properties.Resources.ClampTitle; }
+            get { return Properties.Resources.ClampTitle; }
         }
 
         public virtual string GeometryTypeLabel

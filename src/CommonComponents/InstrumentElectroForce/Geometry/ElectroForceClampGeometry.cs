@@ -366,7 +366,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce.Geometry
                             return double.NaN;
                         }
                         // Gives a diameter of 0.01 m an area of about 7.854e-5 m².
-                        return 0.7853981633974483 * Diameter * Diameter; // Math.PI / 4;
+                        return Math.PI / 4 * Diameter * Diameter;
                     case ShapeTypeEnum.TenRect:
                     case ShapeTypeEnum.CompRect:
                         if (!(Width > 0) || !(Thickness > 0))
