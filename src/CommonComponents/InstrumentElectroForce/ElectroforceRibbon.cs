@@ -12,7 +12,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
     /// </summary>
     public class ElectroforceRibbon : Form
     {
-        #region WInForm Members
+        #region WinForm Members
         private IContainer components;
         public Ribbon ribbonElectroForce;
         private RibbonTab ribbonTabHome;
@@ -103,7 +103,7 @@ namespace CalroVex.CommonComponents.InstrumentElectroForce
             this.ResumeLayout(false);
         }
 
-        #endregion WinInForm Generated Code
+        #endregion Windows Form Designer generated code
         #endregion WinForm Methods
     }
 }
